@@ -1,0 +1,30 @@
+using System.Linq;
+using FruitSlots._SRC.Data;
+using UnityEngine;
+using SolreTec.Common.Internal.Proto;
+using ZalmeNo.Base;
+using ZalmeNo.FSM;
+using ZalmeNo.Model;
+using ZalmeNo.UI;
+
+namespace FruitSlots._SRC.FSM_Fruit
+{
+    [State("Play", false)]
+    public class SPlayFruit : ASGameBaseFruit
+    {
+        public override EFruitGameStatus GameStatus => EFruitGameStatus.Play;
+
+        [Enter]
+        public void EnterThis()
+        {
+            Debug.LogWarning(string.Join(",", State.Sectors.Select(x => x.ToString())));
+
+            Model.EventManager.Invoke("FieldPlayAnimation", State.Sectors.ToArray(), State.Sectors.Count * 4f);
+        }
+
+        [Bind] void OnFieldAnimationComplete()
+        {
+            Parent.Change("Win");
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using FruitSlots._SRC.Data;
+using FruitSlots._SRC.Utils;
+using UnityEngine;
+using SolreTec;
+using ZalmeNo.Base;
+using ZalmeNo.Configs;
+using ZalmeNo.Controllers.UI;
+using ZalmeNo.Extentions;
+using ZalmeNo.FSM;
+using ZalmeNo.Internal.Proto;
+using ZalmeNo.Model;
+using ZalmeNo.Utils;
+using Ease = SolreTec.Ease;
+using PAnimal = Model.AnimalRocket.Proto.PAnimal;
+
+namespace FruitSlots._SRC.FSM_Fruit
+{
+    [State("Win", false)]
+    public class SWinFruit : ASGameBaseFruit
+    {
+        public override EFruitGameStatus GameStatus => EFruitGameStatus.Win;
+
+        [Enter]
+        public void EnterThis()
+        {
+        }
+
+        [One(5f)]
+        void PerformChange()
+        {
+            Parent.Change("Ready");
+        }
+        
+        [Exit]
+        public void ExitThis()
+        {
+            LastShowStateId = State.Id;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using SolreTec;
+using ZalmeNo.Base;
+using TMPro;
+using UnityEngine;
+
+public class JackpotController : MonoBehaviourExt
+{
+    [SerializeField] private TMP_Text jackpotText;
+    [SerializeField] private TMP_Text jackpotName;
+
+    public void SetValue(string jackpotName, long value)
+    {
+        SetActive(true);
+        this.jackpotName.text = jackpotName;
+        jackpotText.text = GameUtils.FormatValue(value);
+    }
+
+    public void SetActive(bool value)
+    {
+        gameObject.SetActive(value);
+    }
+}
