@@ -6,7 +6,6 @@ using FruitSlots._SRC.Data;
 using Sirenix.Utilities;
 using ZalmeNo.Base;
 using ZalmeNo.Model;
-using ZalmeNo.Settings;
 using UnityEngine;
 
 namespace FruitSlots._SRC

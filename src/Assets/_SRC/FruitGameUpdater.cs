@@ -37,6 +37,14 @@ namespace FruitSlots._SRC
                 Log.Warn($"res.FruitSllots IS NULL {res}");
                 return;
             }
+
+            Model.Set("StateResponse", res.FruitSlots.States);
+            Model.Set("NextState", res.FruitSlots.States.CurrentState);
+
+            foreach (var balance in res.Balances)
+            {
+                Model.Set($"P{balance.PlaceId}BalanceReal", balance.Value);
+            }
         }
     }
 }

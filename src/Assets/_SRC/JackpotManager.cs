@@ -1,7 +1,6 @@
 using FruitSlots._SRC.Data;
 using ZalmeNo.Base;
 using ZalmeNo.Model;
-using ZalmeNo.Settings;
 using UnityEngine;
 
 namespace FruitSlots._SRC
@@ -13,6 +12,7 @@ namespace FruitSlots._SRC
         [OnStart]
         private void Binds()
         {
+            UpdateJackpots();
         }
 
         private void UpdateJackpots()

@@ -4,7 +4,6 @@ using System.Linq;
 using ZalmeNo.Base;
 using FruitSlots._SRC.FSM_PlayerFruit;
 using SolreTec.Common.Device;
-using ZalmeNo.Settings;
 using UnityEngine;
 
 namespace FruitSlots._SRC

@@ -1,13 +1,10 @@
 using CyroTro;
 using SolreTec;
-using SolreTec.Common.FSM;
 using SolreTec.Common.SingleGames;
-using SolreTec.Common.UI;
 using ZalmeNo;
 using ZalmeNo.Base;
 using ZalmeNo.FSM;
 using ZalmeNo.Internal.Proto.QuadaNia;
-using ZalmeNo.UI;
 using UnityEngine;
 
 namespace FruitSlots._SRC.FSM_Fruit

@@ -1,10 +1,7 @@
 using System;
-using ZalmeNo.Extentions;
 using SolreTec.Common.Internal.LocalServer;
-using SolreTec.Common.Internal.Proto;
 using ZalmeNo.Internal;
 using ZalmeNo.Internal.Proto.QuadaNia;
-using ZalmeNo.UI;
 using ZalmeNo.Utils;
 using Int64 = System.Int64;
 using UInt32 = System.UInt32;

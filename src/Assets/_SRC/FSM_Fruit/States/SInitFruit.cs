@@ -1,7 +1,6 @@
 using System;
 using SolreTec.Common.SingleGames;
 using SolreTec.Common.Internal.Client;
-using SolreTec.CommonUI.Utils;
 using ZalmeNo;
 using ZalmeNo.Base;
 using ZalmeNo.FSM;

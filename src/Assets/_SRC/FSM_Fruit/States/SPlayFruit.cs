@@ -1,11 +1,9 @@
 using System.Linq;
 using FruitSlots._SRC.Data;
 using UnityEngine;
-using SolreTec.Common.Internal.Proto;
 using ZalmeNo.Base;
 using ZalmeNo.FSM;
 using ZalmeNo.Model;
-using ZalmeNo.UI;
 
 namespace FruitSlots._SRC.FSM_Fruit
 {

@@ -1,19 +1,11 @@
 using System;
-using Model;
-using Model.AnimalRocket.Proto;
 using FruitSlots._SRC.Data;
-using FruitSlots._SRC.Utils;
 using UnityEngine;
-using SolreTec.Common.Internal.Proto;
 using SolreTec.Common.SingleGames;
 using SolreTec;
 using ZalmeNo.Base;
-using ZalmeNo.Controllers.UI;
-using ZalmeNo.Extentions;
 using ZalmeNo.FSM;
 using ZalmeNo.Model;
-using ZalmeNo.Model.Security;
-using ZalmeNo.UI;
 using ZalmeNo.Utils;
 
 namespace FruitSlots._SRC.FSM_Fruit

@@ -1,17 +1,11 @@
 using FruitSlots._SRC.Data;
-using FruitSlots._SRC.Utils;
 using UnityEngine;
 using SolreTec;
 using ZalmeNo.Base;
-using ZalmeNo.Configs;
-using ZalmeNo.Controllers.UI;
-using ZalmeNo.Extentions;
 using ZalmeNo.FSM;
 using ZalmeNo.Internal.Proto;
 using ZalmeNo.Model;
 using ZalmeNo.Utils;
-using Ease = SolreTec.Ease;
-using PAnimal = Model.AnimalRocket.Proto.PAnimal;
 
 namespace FruitSlots._SRC.FSM_Fruit
 {

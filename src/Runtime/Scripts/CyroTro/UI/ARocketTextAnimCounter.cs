@@ -1,7 +1,6 @@
 using ZalmeNo;
 using ZalmeNo.Base;
 using ZalmeNo.Path;
-using ZalmeNo.Path.Extensions;
 using ZalmeNo.Tools;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using CyroTro.Game;
 using CyroTro.Tools;
 using ZalmeNo;
 using ZalmeNo.Base;
-using ZalmeNo.Games.Common.Tools;
 using ZalmeNo.Path;
 using ZalmeNo.Tools.Anims;
 using TMPro;
