@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using FruitSlots.Host;
 using SolreTec.Common.Device;
 using SolreTec.Common.Internal.Client;
@@ -39,6 +40,15 @@ namespace FruitSlots.Tests
         protected void RefreshDevices() => Settings.GlobalModel.Set("PlayersDevices", Devices.Cast<APlayerDevice>().ToList());
 
         protected static void Run(float seconds) => Engine.Run(seconds);
+
+        /// <summary>Moves the local server's clock (real time) on to the end of the open round, and runs a frame.</summary>
+        protected static void CloseRound()
+        {
+            var server = Engine.ActiveObjects().Select(o => o.GetComponent<FruitSlots.LocalServer.LocalServerFruitSlot>()).First(s => s != null);
+            var field = typeof(FruitSlots.LocalServer.LocalServerFruitSlot).GetField("_startTime", BindingFlags.Instance | BindingFlags.NonPublic);
+            field.SetValue(server, ((DateTime)field.GetValue(server)).AddSeconds(-15));
+            Engine.Frame(0.02f);
+        }
 
         /// <summary>Runs frames until the condition holds; fails after the given seconds.</summary>
         protected static void RunUntil(Func<bool> condition, float seconds = 20f)
