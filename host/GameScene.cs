@@ -65,6 +65,10 @@ namespace FruitSlots.Host
             var sectorConfig = ScriptableObject.CreateInstance<SectorConfig>();
             sectorConfig.SectorSprites = Sprites("Fruit", 8);
             sectorConfig.PlayerSprites = Sprites("Player", 5);
+            (sectorConfig.NormalFrame, sectorConfig.WinFrame) = (new Sprite("NormalFrame"), new Sprite("WinFrame"));
+            (sectorConfig.NormalBackground, sectorConfig.WinBackground) = (new Sprite("NormalBackground"), new Sprite("WinBackground"));
+            (sectorConfig.BlueLuckyBack, sectorConfig.BlueLuckyWin) = (new Sprite("BlueLuckyBack"), new Sprite("BlueLuckyWin"));
+            (sectorConfig.PurpleLuckyBack, sectorConfig.PurpleLuckyWin) = (new Sprite("PurpleLuckyBack"), new Sprite("PurpleLuckyWin"));
             sectorConfig.ShineColor = new Gradient();
             sectorConfig.HighlightGlowEffect = Curve(0, 1);
             sectorConfig.IconScale = Curve(1, 1.1f);

@@ -13,7 +13,7 @@ namespace FruitSlots.Tests
     public class LocalServerTests : Scene
     {
         // The server's table: the symbol and the multiplier of each sector (99: lucky).
-        private static readonly int[] Symbols = { 3, 0, 99, 5, 5, 2, 2, 0, 6, 6, 3, 1, 1, 0, 99, 4, 4, 2, 0, 0, 7, 7, 3, 1 };
+        internal static readonly int[] Symbols = { 3, 0, 99, 5, 5, 2, 2, 0, 6, 6, 3, 1, 1, 0, 99, 4, 4, 2, 0, 0, 7, 7, 3, 1 };
         private static readonly int[] Multis = { 3, 5, 0, 30, 3, 15, 3, 5, 40, 3, 20, 10, 3, 5, 0, 3, 20, 15, 3, 5, 120, 50, 20, 10 };
 
         public LocalServerTests()
