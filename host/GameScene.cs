@@ -90,7 +90,9 @@ namespace FruitSlots.Host
                 var go = sector.gameObject;
                 var background = Image(go, "Background");
                 background.material = new Material("SectorMaterial");
-                return sector.With("playerPlaces", Enumerable.Range(0, 5).Select(p => Image(go, $"Place{p}")).ToArray())
+                var places = Enumerable.Range(0, 5).Select(p => Image(go, $"Place{p}")).ToArray();
+                places.ToList().ForEach(p => p.enabled = false);
+                return sector.With("playerPlaces", places)
                     .With("icon", Image(go, "Icon"))
                     .With("frame", Image(go, "Frame"))
                     .With("background", background)
