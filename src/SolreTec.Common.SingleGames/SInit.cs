@@ -17,6 +17,8 @@ namespace SolreTec.Common.SingleGames
         [Enter]
         private void EnterThis()
         {
+            InfoRequested = false;
+            InfoApplied = false;
             Model.Set("LoadingWindow", true);
             Model.EventManager.AddAction(Constants.OnChanged("State"), CheckReady);
             RequestInfo();
