@@ -110,6 +110,6 @@ namespace FruitSlots.Host
             }
         }
 
-        private static string PathOf(Transform t) => t.parent == null ? t.gameObject.name : $"{PathOf(t.parent)}/{t.gameObject.name}";
+        public static string PathOf(Transform t) => t.parent == null ? t.gameObject.name : $"{PathOf(t.parent)}/{t.gameObject.name}";
     }
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using FruitSlots.Host;
 using SolreTec.Common.Device;
-using SolreTec.Common.Internal.Client;
 using UnityEngine;
 using Xunit;
 using ZalmeNo;
@@ -81,12 +80,11 @@ namespace FruitSlots.Tests
             return panel.GetComponentsInChildren<TMPro.TMP_Text>().Where(t => PathOf(t.transform).EndsWith(path)).Select(t => t.text).FirstOrDefault();
         }
 
-        protected static string PathOf(Transform t) => t.parent == null ? t.gameObject.name : $"{PathOf(t.parent)}/{t.gameObject.name}";
+        protected static string PathOf(Transform t) => Program.PathOf(t);
 
         public void Dispose()
         {
             Engine.Reset();
-            GameClient.Instance.Server = null;
         }
     }
 }

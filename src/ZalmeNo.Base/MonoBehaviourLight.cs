@@ -88,18 +88,7 @@ namespace ZalmeNo.Base
     /// <summary>Runs its methods marked [OnAwake], [OnStart], [OnUpdate], [OnDestroy] and [OnRefresh], base classes' first.</summary>
     public class MonoBehaviourExt : MonoBehaviourLight
     {
-        private IEnumerable<MethodInfo> Marked<T>() where T : Attribute
-        {
-            var types = new List<Type>();
-            for (var t = GetType(); t != typeof(MonoBehaviourExt); t = t.BaseType)
-            {
-                types.Insert(0, t);
-            }
-            return types.SelectMany(t => t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                .Where(m => m.IsDefined(typeof(T), false))
-                .GroupBy(m => m.GetBaseDefinition())
-                .Select(g => g.First());
-        }
+        private IEnumerable<MethodInfo> Marked<T>() where T : Attribute => MarkedMethods.Of<T>(GetType(), typeof(MonoBehaviourExt)).Select(m => m.Method);
 
         private void Run<T>() where T : Attribute
         {

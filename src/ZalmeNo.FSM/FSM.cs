@@ -51,19 +51,7 @@ namespace ZalmeNo.FSM
         protected global::ZalmeNo.Model.Model Model => Settings.Model;
         protected ILog Log => LogManager.GetLogger(GetType());
 
-        internal IEnumerable<(MethodInfo Method, T Attribute)> Marked<T>() where T : Attribute
-        {
-            var types = new List<Type>();
-            for (var t = GetType(); t != typeof(FSMState); t = t.BaseType)
-            {
-                types.Insert(0, t);
-            }
-            return types.SelectMany(t => t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                .Select(m => (Method: m, Attribute: m.GetCustomAttribute<T>(false)))
-                .Where(m => m.Attribute != null)
-                .GroupBy(m => m.Method.GetBaseDefinition())
-                .Select(g => g.Last());
-        }
+        internal IEnumerable<(MethodInfo Method, T Attribute)> Marked<T>() where T : Attribute => MarkedMethods.Of<T>(GetType(), typeof(FSMState));
     }
 
     /// <summary>States by name: [Enter] and [Exit] methods (base classes' first), [One] after a time, [Bind] methods called by Invoke.</summary>
