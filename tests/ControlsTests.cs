@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using CyroTro.Game;
+using CyroTro.PilotCommon.UI;
 using FruitSlots.Examples.Controls;
 using FruitSlots.Host;
 using TMPro;
@@ -44,6 +45,11 @@ namespace FruitSlots.Tests
             Assert.Equal("5 000", TextOf("Player/Balance"));
             Engine.Run(4f);
             Assert.Equal("5 700", TextOf("Player/Balance"));
+
+            var counter = Engine.ActiveObjects().Single(o => o.name == "BalanceCounter").GetComponent<CyroTro.UI.RocketTextAnimCounterMP>();
+            counter.SetTextAnim(1f, 9000);
+            counter.SetHardText(5700);
+            Assert.True(counter.AnimDone);
         }
 
         [Fact]
@@ -95,15 +101,19 @@ namespace FruitSlots.Tests
         {
             Model.Set("Messages", new List<string> { "ONE", "TWO", "THREE" });
             var shown = new List<string>();
-            for (var i = 0; i < 4; i++)
+            for (var i = 0; i < 6; i++)
             {
+                if (i == 5)
+                {
+                    Model.Set("Messages", new List<string> { "ONLY" });
+                }
                 Round(PEventGameState.Bet, 100);
                 Engine.Run(0.5f);
                 shown.Add(TextOf("Round/MessageText"));
                 Round(PEventGameState.Play, 150);
             }
 
-            Assert.Equal(new[] { "ONE", "TWO", "THREE", "ONE" }, shown);
+            Assert.Equal(new[] { "ONE", "TWO", "THREE", "ONE", "TWO", "ONLY" }, shown);
         }
 
         [Fact]
@@ -119,6 +129,11 @@ namespace FruitSlots.Tests
             Engine.Frame(0.02f);
             var other = Engine.ActiveObjects().Single(o => o.name == "AutoSizer2").GetComponentsInChildren<TMP_Text>()[0];
             Assert.Equal(font.fontSize, other.fontSize, 3);
+
+            Engine.ActiveObjects().Single(o => o.name == "AutoSizer2").GetComponent<TextAutoSizer>().SetText("SHORT");
+            Engine.Frame(0.02f);
+            Engine.Frame(0.02f);
+            Assert.Equal(200f / (31 * 20) * 40, font.fontSize, 3);
         }
 
         [Fact]

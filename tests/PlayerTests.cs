@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading;
 using FruitSlots._SRC;
 using SolreTec.Common.Device;
+using SolreTec.Common.Internal.Client;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -51,11 +52,26 @@ namespace FruitSlots.Tests
             Engine.Frame(0.02f);
         }
 
+        /// <summary>Bets on every fruit, so the round wins, and goes on to the hi-lo game.</summary>
+        private void WinIntoHilo()
+        {
+            BetAndStart(1, Enumerable.Range(0, 8).Select(s => (s, 1)).ToArray());
+            RunUntil(() => StateOf(1) == "WaitGameOrCancel");
+            PlayRound();
+            RunUntil(() => StateOf(1) == "ReadyHilo");
+        }
+
         [Fact]
         public void EachDeviceGetsAPanelWithItsBalanceAndAnUnpluggedPanelHidesOnlyWithNoBalance()
         {
             Assert.Equal("10 000", PanelText(1, "RocketBalance"));
             Assert.Equal("2", PanelText(2, "Info/Id"));
+
+            var button = Engine.ActiveObjects().Select(o => o.GetComponent<PlayerUpperButtons>()).First(b => b != null)
+                .With("icon", null).With("mouseSprite", new Sprite("Mouse"));
+            button.PlayerDeviceUpdate(Devices[0]);
+            button.SetNormal();
+            Assert.NotNull(button.GetComponentsInChildren<Image>().First().sprite);
 
             Engine.ActiveObjects().Select(o => o.GetComponent<PlayerList>()).First(l => l != null).hideTime = 0.1f;
             Devices[1].Connected = false;
@@ -119,6 +135,15 @@ namespace FruitSlots.Tests
             Assert.Equal(10000L, Real(1));
             Assert.Equal(10000L, Shown(1));
             Assert.Empty(Model.Get<PFruitSlotState>("State").Bets);
+
+            Press(1, First);
+            RunUntil(() => StateOf(1) == "WaitGameOrCancel");
+            var server = GameClient.Instance.Server;
+            GameClient.Instance.Server = null;
+            Press(1, First);
+            RunUntil(() => StateOf(1) == "Error");
+            GameClient.Instance.Server = server;
+            RunUntil(() => StateOf(1) == "Ready");
         }
 
         [Fact]
@@ -176,10 +201,7 @@ namespace FruitSlots.Tests
         [Fact]
         public void AHiloRoundPaysTheDoubledStakeOrLosesIt()
         {
-            BetAndStart(1, Enumerable.Range(0, 8).Select(s => (s, 1)).ToArray());
-            RunUntil(() => StateOf(1) == "WaitGameOrCancel");
-            PlayRound();
-            RunUntil(() => StateOf(1) == "ReadyHilo");
+            WinIntoHilo();
             var win = (long)Model.Get<PFruitSlotState>("State").Bets.Single().TotalWin;
             var before = Real(1);
 
@@ -197,6 +219,18 @@ namespace FruitSlots.Tests
 
             Assert.Equal(won ? "ReadyHilo" : "Ready", StateOf(1));
             Assert.Equal(won ? -2 * win : 0, Model.GetLong("P1BalanceOffset"));
+        }
+
+        [Fact]
+        public void AHiloStakeTheServerRefusesEndsInErrorThenReady()
+        {
+            WinIntoHilo();
+            GameClient.Instance.Server.Balances.ChangeBalance(1, -Real(1));
+
+            Press(1, Down, 2);
+            Press(1, First);
+            RunUntil(() => StateOf(1) == "Error");
+            RunUntil(() => StateOf(1) == "Ready");
         }
     }
 }

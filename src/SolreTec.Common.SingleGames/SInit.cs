@@ -20,6 +20,7 @@ namespace SolreTec.Common.SingleGames
             InfoRequested = false;
             InfoApplied = false;
             Model.Set("LoadingWindow", true);
+            Model.EventManager.RemoveAction(Constants.OnChanged("State"), CheckReady);
             Model.EventManager.AddAction(Constants.OnChanged("State"), CheckReady);
             RequestInfo();
         }

@@ -17,7 +17,11 @@ namespace ZalmeNo.Tools.Anims.VFX
         {
             IsPlaying = true;
             target?.SetActive(true);
-            Path = CPath.Create().Wait(time).Action(() => IsPlaying = false);
+            Path = CPath.Create().Wait(time).Action(() =>
+            {
+                IsPlaying = false;
+                target?.SetActive(false);
+            });
         }
 
         public void Stop()

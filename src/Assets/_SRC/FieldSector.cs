@@ -128,6 +128,8 @@ namespace FruitSlots._SRC
             Path?.Clear();
             animator.SetBool("IsWin", false);
             frame.sprite = sectorConfig.NormalFrame;
+            frame.color = sectorConfig.DefaultSectorColor;
+            background.color = sectorConfig.DefaultSectorColor;
             var initScale = icon.transform.localScale;
             Path = new CPath().EasingLinear(0.2f, 0, 1, _ =>{
                 icon.transform.localScale = Vector3.Lerp(initScale, _targetScale, _)  ;

@@ -55,9 +55,14 @@ namespace FruitSlots._SRC.FSM_PlayerFruit
                                 break;
 
                             case PFruitSlotsStatus.PFruitSlotStatusInsufficientBalance:
+                            default:
                                 Parent.Change("Error");
                                 break;
                         }
+                    }
+                    else
+                    {
+                        Parent.Change("Error");
                     }
                     Log.Error(err);
                 });

@@ -182,6 +182,8 @@ namespace FruitSlots._SRC
         private void PerformDestroy()
         {
             Model.EventManager.RemoveAction<EFruitPlayerStatus>($"OnP{Index}FSMStateChanged", ChangeState);
+            Destroy(_winMaterialInstance);
+            Destroy(_readyMaterialInstance);
         }
     }
 }

@@ -153,7 +153,7 @@ namespace FruitSlots._SRC
             var time = Mathf.Min(Mathf.Abs(value - previousBalance) * timeMultiplier, 1.5f);
             EasingPath.EasingLinear(Path, time, 0f, 1f, t =>
             {
-                currentBalance = (long)Mathf.Lerp(start, value, t);
+                currentBalance = start + (long)((value - start) * (double)t);
                 balance.text = GameUtils.FormatValue(currentBalance);
             }).Action(() => { previousBalance = value; });
         }

@@ -94,12 +94,12 @@ namespace FruitSlots._SRC
 
         public void PlayerDeviceUpdate(APlayerDevice device)
         {
-            if (iconCollection)
+            if (iconCollection && icon)
             {
                 icon.sprite = iconCollection.GetSprite(device);
             }
 
-            if (mouseSprite)
+            if (mouseSprite && icon)
             {
                 icon.sprite = mouseSprite;
                 icon.preserveAspect = true;

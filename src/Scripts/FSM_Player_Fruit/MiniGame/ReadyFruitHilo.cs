@@ -35,6 +35,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit.MiniGame
 
             startWin = Model.Get<long>(Field("BalanceOffset"), 0L);
             currentWin = startWin;
+            currentBalance = (int)Model.GetLong(Field("Balance"));
             Model.EventManager.Invoke(Event("WinChanged"), -currentWin);
             Model.EventManager.Invoke(Event("ChangedBalance"), currentBalance);
             _currentId = 0;

@@ -39,6 +39,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit.MiniGame
             (Exception err) =>
             {
                 Log.Error(err);
+                Parent.Change("Error");
             });
         }
 

@@ -291,7 +291,7 @@ namespace FruitSlots.LocalServer
                     "BET NOT FOUND IN STATE TO CANCEL");
             }
 
-            Balances.ChangeBalance(bet.PlaceId, 
+            Balances.ChangeBalance(bet2Remove.PlaceId, 
                 bet2Remove.Places.Sum(b => (Int64)(b.BetCount * _states.CurrentState.BetValue)));
         }
 

@@ -70,7 +70,7 @@ public class PlayerHiloController : MonoBehaviourExt, IIndexed
         var time = Mathf.Min(Mathf.Abs(value - _previousBalance) * 0.5f, 1.5f);
         EasingPath.EasingLinear(Path.Wait(0.2f), time, 0f, 1f, t =>
         {
-            _currentBalance = (long)Mathf.Lerp(start, value, t);
+            _currentBalance = start + (long)((value - start) * (double)t);
             winText.text = GameUtils.FormatValue(_currentBalance);
         }).Action(() =>
         {

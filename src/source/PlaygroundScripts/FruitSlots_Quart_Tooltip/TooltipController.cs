@@ -117,7 +117,7 @@ public class TooltipController : MonoBehaviourExt, IIndexed
             bool t1 = Mathf.PingPong(Mathf.Clamp01((t) / 1f) * 7f, 1f) > 0.5f;
             lightImage.sprite = t1 ? lightsSprites[2] : lightsSprites[3];
             float v = Mathf.Clamp01((t - 0.5f) / 0.5f);
-            var lerp = (long)Mathf.Lerp(0f, (float)winValue, v);
+            var lerp = (long)(winValue * (double)v);
             formulaText.text = $"{defText} {GameUtils.FormatValue(lerp)}";
         });
 

@@ -84,6 +84,7 @@ namespace CyroTro.UI
             _currentValue = 0;
             SetText( "" );
             Path = CPath.Create();
+            AnimDone = true;
         }
 
         public void SetFormat(string currency)
@@ -94,6 +95,7 @@ namespace CyroTro.UI
         public void SetHardText(long to)
         {
             Path = CPath.Create();
+            AnimDone = true;
             _currentValue = to;
             _goalValue = to;
             SetText( SolreTec.GameUtils.GetFormattedValueString( _currentValue, _currencyFormat ) );

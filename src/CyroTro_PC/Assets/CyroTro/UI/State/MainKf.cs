@@ -74,6 +74,7 @@ namespace CyroTro.UI.State
 		protected override void SetBetStatus()
 		{
 			CurrentValue = 100;
+			_currentTargetValue = 0;
 			Path = null;
 			SetTextKf("");
 			_posChanged = false;

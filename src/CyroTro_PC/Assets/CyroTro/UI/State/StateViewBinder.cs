@@ -15,13 +15,13 @@ namespace CyroTro.UI.State
 
 		protected override void SetBetStatus()
 		{
-			SetTextStatus(StatusTime < 1000 ? Text.Get("app.game.phase_bet", $"00:{StatusTime:D2}") : Text.Get("app.game.phase_bet", ""),
+			SetTextStatus(StatusTime < 1000 ? Text.Get("app.game.phase_bet", $"{StatusTime / 60:D2}:{StatusTime % 60:D2}") : Text.Get("app.game.phase_bet", ""),
 				StateCurrent.GameState);
 		}
 
 		protected override void SetLoseStatus()
 		{
-			SetTextStatus(Text.Get("app.game.phase_win", $"00:{StatusTime:D2}"), StateCurrent.GameState);
+			SetTextStatus(Text.Get("app.game.phase_win", $"{StatusTime / 60:D2}:{StatusTime % 60:D2}"), StateCurrent.GameState);
 		}
 
 		protected virtual void SetTextStatus(string text, PEventGameState status)

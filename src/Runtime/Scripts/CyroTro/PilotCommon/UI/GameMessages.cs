@@ -78,7 +78,7 @@ namespace CyroTro.PilotCommon.UI
 
             _currentMessageIndex++;
 
-            if( _currentMessageIndex == _messages.Count )
+            if( _currentMessageIndex >= _messages.Count )
                 _currentMessageIndex = 0;
 
             if( _targetText != _messages[_currentMessageIndex] )
@@ -89,7 +89,7 @@ namespace CyroTro.PilotCommon.UI
         {
             _closeAnim.Play();
             _targetText = newMsg;
-            Path = CPath.Create().Wait( _openAnim.Time ).Action(() =>
+            Path = CPath.Create().Wait( _closeAnim.Time ).Action(() =>
                 {
                     _tMessage.SetText( _targetText );
                     _openAnim.Play();

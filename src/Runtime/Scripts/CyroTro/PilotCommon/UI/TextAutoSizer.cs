@@ -64,7 +64,7 @@ namespace CyroTro.PilotCommon.UI
         public void SetMaxSize(float maxSize)
         {
             _maxSize = maxSize;
-            SetSize(Text.fontSize);
+            SetSize(Text.text.RemoveTags().Length * SymbolSize);
         }
 
         private void SetSize(float size)
