@@ -127,10 +127,11 @@ namespace FruitSlots.Tests
             Assert.Equal(200f / (31 * 20) * 40, font.fontSize, 3);
             Engine.Frame(0.02f);
             Engine.Frame(0.02f);
-            var other = Engine.ActiveObjects().Single(o => o.name == "AutoSizer2").GetComponentsInChildren<TMP_Text>()[0];
+            var second = Engine.ActiveObjects().Single(o => o.name == "AutoSizer2");
+            var other = second.GetComponentsInChildren<TMP_Text>()[0];
             Assert.Equal(font.fontSize, other.fontSize, 3);
 
-            Engine.ActiveObjects().Single(o => o.name == "AutoSizer2").GetComponent<TextAutoSizer>().SetText("SHORT");
+            second.GetComponent<TextAutoSizer>().SetText("SHORT");
             Engine.Frame(0.02f);
             Engine.Frame(0.02f);
             Assert.Equal(200f / (31 * 20) * 40, font.fontSize, 3);
