@@ -38,7 +38,7 @@ namespace FruitSlots._SRC
         {
             Model.EventManager.AddAction<int, EFruitsType, int>("OnBetsChanged", BetsChanged);
             Model.EventManager.AddAction<int>("OnBetsClear", ClearBets);
-            Model.EventManager.AddAction<uint[],float>("FieldPlayAnimation", StartPlayFiledAnimation);
+            Model.EventManager.AddAction<uint[],float>("FieldPlayAnimation", StartPlayFieldAnimation);
             Model.EventManager.AddAction<EFruitGameStatus>("OnGameStatusChanged",  OnGameStatusChanged);
             Initialize();
         }
@@ -65,7 +65,7 @@ namespace FruitSlots._SRC
             }
         }
 
-        private void StartPlayFiledAnimation(uint[] targetSectors, float time)
+        private void StartPlayFieldAnimation(uint[] targetSectors, float time)
         {
             StopAllCoroutines();
             StartCoroutine(PlayFieldAnimation(targetSectors,  time));
@@ -177,16 +177,16 @@ namespace FruitSlots._SRC
                         starsEffects.Add(starEffect);
                     }
                     
-                    GameObject backReffect = backEffects.FirstOrDefault(back => !back.activeSelf);
+                    GameObject backEffect = backEffects.FirstOrDefault(back => !back.activeSelf);
                     starEffect.transform.position = targetPos;
-                    if (backReffect == null)
+                    if (backEffect == null)
                     {
-                        backReffect = Instantiate(backEffectPrefab, transform.parent);
-                        backEffects.Add(backReffect);
+                        backEffect = Instantiate(backEffectPrefab, transform.parent);
+                        backEffects.Add(backEffect);
                     }
-                    backReffect.transform.position = targetPos;
+                    backEffect.transform.position = targetPos;
                     
-                    backReffect.SetActive(true);
+                    backEffect.SetActive(true);
                     starEffect.SetActive(true);
                     
                     targetSector.Forever();
@@ -253,7 +253,7 @@ namespace FruitSlots._SRC
         [Bind]
         private void Initialize()
         {
-            int[] SetResults = {
+            int[] sectorTypes = {
                 5, 7, 2, 2, 3, 3, 1, 6, 6, 8, 3, 5, 5, 7, 0, 0, 3, 1, 1, 4, 4, 9, 3, 7
             };
                 
@@ -262,11 +262,11 @@ namespace FruitSlots._SRC
                 0, 0, 50, 0, 0, 3, 0, 0, 3, 0, 0, 3, 0, 0, 3, 0, 0, 3, 0, 3, 0, 0, 0, 3
             };
 
-            SetResults = SetResults.Reverse().ToArray();
+            sectorTypes = sectorTypes.Reverse().ToArray();
             coef = coef.Reverse().ToArray();
-            for (int i = 0; i < SetResults.Length; i++)
+            for (int i = 0; i < sectorTypes.Length; i++)
             {
-                sectors[TransformToSectorId(i)].Initialize(((EFruitsType)SetResults[i]), coef[i]);    
+                sectors[TransformToSectorId(i)].Initialize(((EFruitsType)sectorTypes[i]), coef[i]);    
             }
         }
 
@@ -345,15 +345,15 @@ namespace FruitSlots._SRC
                 starsEffects.Add(starEffect);
             }
             starEffect.transform.position = pos;
-            GameObject backReffect = backEffects.FirstOrDefault(star => !star.activeSelf);
-            if (backReffect == null)
+            GameObject backEffect = backEffects.FirstOrDefault(star => !star.activeSelf);
+            if (backEffect == null)
             {
-                backReffect = Instantiate(backEffectPrefab, transform.parent);
-                backEffects.Add(backReffect);
+                backEffect = Instantiate(backEffectPrefab, transform.parent);
+                backEffects.Add(backEffect);
             }
-            backReffect.transform.position = pos;
+            backEffect.transform.position = pos;
             starEffect.SetActive(true);
-            backReffect.SetActive(true);
+            backEffect.SetActive(true);
             
             sectors[targ].Forever();
             _fromSlot = targ;
@@ -371,7 +371,7 @@ namespace FruitSlots._SRC
         {
             Model.EventManager.RemoveAction<int, EFruitsType, int>("OnBetsChanged", BetsChanged);
             Model.EventManager.RemoveAction<int>("OnBetsClear", ClearBets);
-            Model.EventManager.RemoveAction<uint[],float>("FieldPlayAnimation", StartPlayFiledAnimation);
+            Model.EventManager.RemoveAction<uint[],float>("FieldPlayAnimation", StartPlayFieldAnimation);
             Model.EventManager.RemoveAction<EFruitGameStatus>("OnGameStatusChanged",  OnGameStatusChanged);
         }
     }

@@ -34,7 +34,7 @@ namespace FruitSlots._SRC
         {
             if (res.FruitSlots == null)
             {
-                Log.Warn($"res.FruitSllots IS NULL {res}");
+                Log.Warn($"res.FruitSlots IS NULL {res}");
                 return;
             }
 

@@ -42,9 +42,9 @@ namespace FruitSlots._SRC.FSM_PlayerFruit
                 },
                 (Exception err) =>
                 {
-                    if (err is GameTcpException<PFruitSlotsStatus> mexc)
+                    if (err is GameTcpException<PFruitSlotsStatus> statusException)
                     {
-                        switch (mexc.Status)
+                        switch (statusException.Status)
                         {
                             case PFruitSlotsStatus.PFruitSlotStatusWrongState:
                             case PFruitSlotsStatus.PFruitSlotStatusNotFoundBet:

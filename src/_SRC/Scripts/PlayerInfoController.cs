@@ -190,9 +190,9 @@ namespace FruitSlots._SRC
 
         private void HoverButton(int id)
         {
-            foreach (var constant in _currentButtons)
+            foreach (var button in _currentButtons)
             {
-                constant.SetNormal();
+                button.SetNormal();
             }
 
             if (currentState == EFruitPlayerStatus.Ready

@@ -91,8 +91,8 @@ namespace FruitSlots._SRC
                 }
             }
 
-            var activePlayercount = _players.Where(p => p.gameObject.activeSelf).ToList();
-            disconnectedAllDevices.SetActive(activePlayercount.Count == 0);
+            var activePlayers = _players.Where(p => p.gameObject.activeSelf).ToList();
+            disconnectedAllDevices.SetActive(activePlayers.Count == 0);
         }
     }
 }

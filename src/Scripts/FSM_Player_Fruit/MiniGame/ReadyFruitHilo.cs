@@ -19,7 +19,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit.MiniGame
 
         private float _multiplier = 1.0f;
 
-        private const int ButtonsLenght = 5;
+        private const int ButtonsLength = 5;
         
 
         private long startWin;
@@ -68,7 +68,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit.MiniGame
                         break;
 
                     _currentId = _currentId + 1;
-                    if (_currentId > ButtonsLenght - 1)
+                    if (_currentId > ButtonsLength - 1)
                     {
                         _currentId = 0;
                     }
@@ -83,7 +83,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit.MiniGame
                     _currentId -= 1;
                     if (_currentId < 0)
                     {
-                        _currentId = ButtonsLenght - 1;
+                        _currentId = ButtonsLength - 1;
                     }
                     Model.EventManager.Invoke(Event("Hover"), _currentId);
                     Model.EventManager.Invoke("OnSoundManagerPlay", "btn_any");

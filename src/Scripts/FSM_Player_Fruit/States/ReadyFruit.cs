@@ -16,7 +16,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit
     public class SPReadyFruit : AStatePlayerBaseFruit
     {
         private int _currentId = -1;
-        private const int ButtonsLenght = 10;
+        private const int ButtonsLength = 10;
         private Dictionary<int, int> _bets = new();
         private DateTime _pressTime;
         private bool _isPress;
@@ -82,7 +82,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit
                         break;
 
                     _currentId += 1;
-                    if (_currentId > ButtonsLenght - 1)
+                    if (_currentId > ButtonsLength - 1)
                         _currentId = 0;
 
                     if (_bets.Sum(x => x.Value) <= 0)
@@ -99,7 +99,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit
 
                     _currentId -= 1;
                     if (_currentId < 0)
-                        _currentId = ButtonsLenght - 1;
+                        _currentId = ButtonsLength - 1;
 
                     if (_bets.Sum(x => x.Value) <= 0)
                         _currentId = Mathf.Max(_currentId, 2);

@@ -15,7 +15,7 @@ public class PlayerHiloController : MonoBehaviourExt, IIndexed
 
     private long _previousBalance;
     private long _currentBalance;
-    private int _doubleWIn;
+    private int _doubleTarget;
 
     [OnStart]
     private void Binds()
@@ -29,7 +29,7 @@ public class PlayerHiloController : MonoBehaviourExt, IIndexed
     private void PlayHiloAnim(int value)
     {
         Path = new CPath();
-        _doubleWIn = value;
+        _doubleTarget = value;
 
         EasingPath.EasingLinear(Path, 1f, 0f, 1f, t =>
         {
@@ -37,7 +37,7 @@ public class PlayerHiloController : MonoBehaviourExt, IIndexed
             doubleText.text = UnityEngine.Random.Range(1, 15).ToString();
         }).Action(() =>
         {
-            doubleText.text = _doubleWIn.ToString();
+            doubleText.text = _doubleTarget.ToString();
         });
     }
 
@@ -62,7 +62,7 @@ public class PlayerHiloController : MonoBehaviourExt, IIndexed
             Debug.LogWarning("isPlaying");
             _previousBalance = _currentBalance;
             Path.Clear();
-            doubleText.text = _doubleWIn.ToString();
+            doubleText.text = _doubleTarget.ToString();
         }
 
         Path = new CPath();
