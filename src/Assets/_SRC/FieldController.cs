@@ -78,7 +78,7 @@ namespace FruitSlots._SRC
 
         private IEnumerator PlayIdleFieldAnimation()
         {
-            int currentStartIndex = 0;
+            int currentStartIndex;
 
             while (true) 
             {
@@ -266,7 +266,7 @@ namespace FruitSlots._SRC
             coef = coef.Reverse().ToArray();
             for (int i = 0; i < sectorTypes.Length; i++)
             {
-                sectors[TransformToSectorId(i)].Initialize(((EFruitsType)sectorTypes[i]), coef[i]);    
+                sectors[TransformToSectorId(i)].Initialize((EFruitsType)sectorTypes[i], coef[i]);    
             }
         }
 

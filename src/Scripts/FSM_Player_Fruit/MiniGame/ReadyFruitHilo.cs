@@ -138,7 +138,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit.MiniGame
 
            
             Model.Set(Field("BalanceOffset"), (long)(startWin * _multiplier));
-            Model.EventManager.Invoke(Event("WinBetChanged"), (long)Mathf.Abs((startWin * _multiplier)));
+            Model.EventManager.Invoke(Event("WinBetChanged"), (long)Mathf.Abs(startWin * _multiplier));
 
             Model.EventManager.Invoke(Event("UpdateBalance"));
         }

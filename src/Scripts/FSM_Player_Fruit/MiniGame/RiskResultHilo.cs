@@ -18,7 +18,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit.MiniGame
             bool isSmall = Model.Get<bool>(Field("IsSmallHilo"));
             Debug.LogWarning("IsSmall " + isSmall);
 
-            int target = 0;
+            int target;
             Debug.LogWarning("Double Win is " + win);
             if (win > 0)
             {

@@ -26,8 +26,8 @@ namespace FruitSlots._SRC.FSM_PlayerFruit
                 long totalBet, totalWin;
                 try //пробуем получить значение из ставки и выйгрыша
                 {
-                    totalBet = (long)MyBet.TotalBet;
-                    totalWin = (long)MyBet.TotalWin;
+                    totalBet = MyBet.TotalBet;
+                    totalWin = MyBet.TotalWin;
                 }
                 catch (System.Exception)
                 {

@@ -87,7 +87,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit
                 .ObserveOnMainThread()
                 .Subscribe((PClientResponse res) =>
                 {
-                    Log.Debug($"<color=green>Place bet</color> [{PlayerIndex.ToString()}] {res.FruitSlots.States.CurrentState}]");
+                    Log.Debug($"<color=green>Place bet</color> [{PlayerIndex}] {res.FruitSlots.States.CurrentState}]");
                     Model.EventManager.Invoke(Event("UpdateBalance"));
 
                     if (State.Bets.Any(b => b.PlaceId == PlayerIndex))

@@ -255,7 +255,7 @@ namespace FruitSlots.LocalServer
                 throw new GameTcpException<PFruitSlotsStatus>(PFruitSlotsStatus.PFruitSlotStatusInsufficientBalance, "NOT BALANCE");
             }
 
-            Balances.ChangeBalance(bet.PlaceId, -(Int64)bet.TotalBet);
+            Balances.ChangeBalance(bet.PlaceId, -bet.TotalBet);
 
             bet.Id = _betIdLast++;
             bet.StateId = _states.CurrentState.Id;
@@ -292,7 +292,7 @@ namespace FruitSlots.LocalServer
             }
 
             Balances.ChangeBalance(bet2Remove.PlaceId, 
-                bet2Remove.Places.Sum(b => (Int64)(b.BetCount * _states.CurrentState.BetValue)));
+                bet2Remove.Places.Sum(b => b.BetCount * _states.CurrentState.BetValue));
         }
 
         public PDoubleGameResponse Double(PDoubleGameRequest request)
@@ -313,7 +313,7 @@ namespace FruitSlots.LocalServer
                 throw new GameTcpException<PDoubleGameStatus>(PDoubleGameStatus.InsufficientBalance, "request.Bet.Bet > userBalance.Value");
             }
 
-            var isWin = (_rand.Next(0, 2) == 1);
+            var isWin = _rand.Next(0, 2) == 1;
 
             var response = new PDoubleGameResponse()
             {
@@ -321,7 +321,7 @@ namespace FruitSlots.LocalServer
                 {
                     Bet = request.Bet.Bet,
                     PlaceId = request.Bet.PlaceId,
-                    Win = (UInt64)(isWin ? request.Bet.Bet * 2 : 0)
+                    Win = isWin ? request.Bet.Bet * 2 : 0
                 },
                 Status = PDoubleGameStatus.Ok
             };

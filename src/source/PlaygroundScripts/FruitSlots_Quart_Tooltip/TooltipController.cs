@@ -114,7 +114,7 @@ public class TooltipController : MonoBehaviourExt, IIndexed
 
         path = EasingPath.EasingLinear(path, 1, 0, 1, t =>
         {
-            bool t1 = Mathf.PingPong(Mathf.Clamp01((t) / 1f) * 7f, 1f) > 0.5f;
+            bool t1 = Mathf.PingPong(Mathf.Clamp01(t) * 7f, 1f) > 0.5f;
             lightImage.sprite = t1 ? lightsSprites[2] : lightsSprites[3];
             float v = Mathf.Clamp01((t - 0.5f) / 0.5f);
             var lerp = (long)(winValue * (double)v);
@@ -154,7 +154,7 @@ public class TooltipController : MonoBehaviourExt, IIndexed
         star.ChangeActive(true);
 
         //Random control point for fluid movement
-        Vector3 controlPoint = (startPos + targetPos) / 2 + Vector3.up * (float)Random.Range(-3, 3) +
+        Vector3 controlPoint = (startPos + targetPos) / 2 + Vector3.up * Random.Range(-3, 3) +
                                Vector3.right *
                                (startPos.y < targetPos.y ? Random.Range(-1f, -3f) : Random.Range(1f, 3f));
         star.SetControlPoint(controlPoint);
@@ -224,7 +224,7 @@ public class TooltipController : MonoBehaviourExt, IIndexed
 
         if (betCount < 0)
         {
-            formulaText.text = $"LUCKY !!!";
+            formulaText.text = "LUCKY !!!";
         }
         else
         {

@@ -334,28 +334,28 @@ namespace CyroTro.UI.Players
 
 		protected virtual void Bind()
 		{
-			Model.EventManager.AddAction(Constants.OnChanged($"{Index.Field("Status")}"), OnPlayerStatusChanged);
-			Model.EventManager.AddAction(Constants.OnChanged($"{Index.Field("PilotBet")}"), OnPilotBetChanged);
-			Model.EventManager.AddAction(Constants.OnChanged($"{Index.Field("Balance")}"), OnBalanceChanged);
-			Model.EventManager.AddAction(Constants.OnChanged($"{Index.Field("Bet")}"), OnBetChanged);
-			Model.EventManager.AddAction(Constants.OnChanged($"{Index.Field("JackpotShow")}"), (DEventMethod<bool>) OnJackpotShowChanged);
-			Model.EventManager.AddAction(Constants.OnChanged($"{Index.Field("Error")}"), (DEventMethod<string>) OnErrorChanged);
-			Model.EventManager.AddAction(Constants.OnChanged($"{Index.Field("ErrorVisible")}"), (DEventMethod<bool>) OnErrorVisibleChanged);
-			Model.EventManager.AddAction($"{Index.Field("OnBetAnim")}", OnBetAnim);
+			Model.EventManager.AddAction(Constants.OnChanged(Index.Field("Status")), OnPlayerStatusChanged);
+			Model.EventManager.AddAction(Constants.OnChanged(Index.Field("PilotBet")), OnPilotBetChanged);
+			Model.EventManager.AddAction(Constants.OnChanged(Index.Field("Balance")), OnBalanceChanged);
+			Model.EventManager.AddAction(Constants.OnChanged(Index.Field("Bet")), OnBetChanged);
+			Model.EventManager.AddAction(Constants.OnChanged(Index.Field("JackpotShow")), (DEventMethod<bool>) OnJackpotShowChanged);
+			Model.EventManager.AddAction(Constants.OnChanged(Index.Field("Error")), (DEventMethod<string>) OnErrorChanged);
+			Model.EventManager.AddAction(Constants.OnChanged(Index.Field("ErrorVisible")), (DEventMethod<bool>) OnErrorVisibleChanged);
+			Model.EventManager.AddAction(Index.Field("OnBetAnim"), OnBetAnim);
 			Model.EventManager.AddAction(Index.Event("DeviceBtn"), (DEventMethod<ECustomInputCode, bool>)OnDeviceEvent);
 		}
 
 		[OnDestroy]
 		protected virtual void UnBind()
 		{
-			Model.EventManager.RemoveAction(Constants.OnChanged($"{Index.Field("Status")}"), OnPlayerStatusChanged);
-			Model.EventManager.RemoveAction(Constants.OnChanged($"{Index.Field("PilotBet")}"), OnPilotBetChanged);
-			Model.EventManager.RemoveAction(Constants.OnChanged($"{Index.Field("Balance")}"), OnBalanceChanged);
-			Model.EventManager.RemoveAction(Constants.OnChanged($"{Index.Field("Bet")}"), OnBetChanged);
-			Model.EventManager.RemoveAction(Constants.OnChanged($"{Index.Field("JackpotShow")}"), (DEventMethod<bool>) OnJackpotShowChanged);
-			Model.EventManager.RemoveAction(Constants.OnChanged($"{Index.Field("Error")}"), (DEventMethod<string>) OnErrorChanged);
-			Model.EventManager.RemoveAction(Constants.OnChanged($"{Index.Field("ErrorVisible")}"), (DEventMethod<bool>) OnErrorVisibleChanged);
-			Model.EventManager.RemoveAction($"{Index.Field("OnBetAnim")}", OnBetAnim);
+			Model.EventManager.RemoveAction(Constants.OnChanged(Index.Field("Status")), OnPlayerStatusChanged);
+			Model.EventManager.RemoveAction(Constants.OnChanged(Index.Field("PilotBet")), OnPilotBetChanged);
+			Model.EventManager.RemoveAction(Constants.OnChanged(Index.Field("Balance")), OnBalanceChanged);
+			Model.EventManager.RemoveAction(Constants.OnChanged(Index.Field("Bet")), OnBetChanged);
+			Model.EventManager.RemoveAction(Constants.OnChanged(Index.Field("JackpotShow")), (DEventMethod<bool>) OnJackpotShowChanged);
+			Model.EventManager.RemoveAction(Constants.OnChanged(Index.Field("Error")), (DEventMethod<string>) OnErrorChanged);
+			Model.EventManager.RemoveAction(Constants.OnChanged(Index.Field("ErrorVisible")), (DEventMethod<bool>) OnErrorVisibleChanged);
+			Model.EventManager.RemoveAction(Index.Field("OnBetAnim"), OnBetAnim);
 			Model.EventManager.RemoveAction(Index.Event("DeviceBtn"), (DEventMethod<ECustomInputCode, bool>)OnDeviceEvent);
 		}
 

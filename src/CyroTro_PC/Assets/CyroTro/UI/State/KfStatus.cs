@@ -32,7 +32,6 @@ namespace CyroTro.UI.State
 			new KfStatusData { Level = 8, Gradient = 2, Kf = 50000 }
 		};
 
-		int _nextKf = -1;
 		int _level = -1;
 
 		KfStatusData _currentKfStatus;
@@ -43,7 +42,7 @@ namespace CyroTro.UI.State
 			SetKfStatusData(0);
 			for (int i = 0; i < _statusDatas.Count; i++)
 			{
-				_statusDatas[i].MaxKf = (ulong)(i + 1 < _statusDatas.Count ? _statusDatas[i + 1].Kf : 9999999);
+				_statusDatas[i].MaxKf = i + 1 < _statusDatas.Count ? _statusDatas[i + 1].Kf : 9999999;
 			}
 		}
 
